@@ -12,6 +12,8 @@ using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
 using System.Globalization;
 
+[assembly: WebResource("AECafeteriaWebpart.wz_tooltip.js", "text/javascript")]
+
 namespace AECafeteriaWebpart
 {
     public class AECafeteria : WebPart
@@ -299,7 +301,7 @@ namespace AECafeteriaWebpart
 	        }
 
             //Create child controls---------------------
-            Page.ClientScript.RegisterClientScriptResource(GetType(), "AECafeteriaWebpart.wz_tooltip.js");
+            Page.ClientScript.RegisterClientScriptResource(typeof(AECafeteria), "AECafeteriaWebpart.wz_tooltip.js");
             int tableWidth = 100;
             if (_HideWeekend && !(HttpContext.Current.Request.QueryString["weekend"] == "1")) daysPerWeek = 5;
             if (justToday)
