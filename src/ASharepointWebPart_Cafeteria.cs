@@ -354,7 +354,7 @@ namespace AECafeteriaWebpart
 	        if (HttpContext.Current.Request.QueryString["header"] != null) header = HttpContext.Current.Request.QueryString["header"];
 	        if (!string.IsNullOrEmpty(header) && header == "date") header = "Week of " + string.Format("{0:D}", curDate);
 
-	        Controls.Add(new LiteralControl("</td><td class=AECafeteriaHeader style='" + _HeaderStyle + ";text-align:center' colspan=" + decval + ">" + header + "</td><td style='padding-right:10px;text-align:right;" + _HeaderStyle + "'>"));
+	        Controls.Add(new LiteralControl("</td><td class=AECafeteriaHeader style='" + headerStyle + ";text-align:center' colspan=" + decval + ">" + header + "</td><td style='padding-right:10px;text-align:right;" + headerStyle + "'>"));
             ImageButton n = new ImageButton();
             n.ID = "AEcalnext"; n.ToolTip = "next..";
             n.ImageUrl = next;
@@ -421,6 +421,77 @@ namespace AECafeteriaWebpart
                 }
 		    }
 	        if (multipleFields) lit += "</ul>";
+        }
+
+        //Read the calendar list and fill the table
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            try
+            {
+                date1 = curDate;
+                date2 = date1.AddDays(daysPerWeek);
+                SPWeb web = SPContext.Current.Web;
+                if (!string.IsNullOrEmpty(_SiteName)) web = SPContext.Current.Site.OpenWeb(_SiteName);
+                SPList list = web.Lists[_ListName];
+                SPListItemCollection items = list.Items;
+                if (!string.IsNullOrEmpty(_ViewName)) items = list.GetItems(list.Views[_ViewName]);
+                multipleFields = !_Template.Contains("{");
+                string colspan = justToday ? " colspan=3" : "";
+                lit += "<tr>";
+                for (DateTime d = date1; d < date2; d = d.AddDays(1)) lit += "<td style='" + _WeekdayStyle + "'" + colspan + ">" + string.Format("{0:dddd}<br>{0:d}", d) + "</td>";
+                lit += "</tr><tr>";
+                for (DateTime d = date1; d < date2; d = d.AddDays(1))
+                {
+                    lit += "<td valign=top style='padding:4px' width=" + 100 / daysPerWeek + "%" + colspan + ">";
+                    foreach (SPListItem item in items)
+                    {
+                        if (((DateTime)item["EventDate"]).Date != d) continue;
+                        if (multipleFields)
+                        {
+                            foreach (string f in _Template.Split(';'))
+                            {
+                                string val = Convert.ToString(item[f.Trim()]);
+                                if (!string.IsNullOrEmpty(val)) FillEntry(f.Trim(), val);
+                            }
+                        }
+                        else FillEntry(item.Title, FillTemplate(_Template, item));
+                        if (list.Fields.ContainsField(availableField) && item[availableField] != null && Convert.ToDouble(item[availableField]) <= 0) lit += "<span class=AECafeteriaSoldout>" + soldOut + "</span>";
+                        else if (!string.IsNullOrEmpty(orderButton))
+                        {
+                            string url = SPUtility.ConcatUrls(web.Url, layoutPath + "listform.aspx?PageType=6&ListId=" + list.ID + "&ID=" + item.ID);
+                            if (!string.IsNullOrEmpty(editFormTemplate)) url = FillTemplate(editFormTemplate, item);
+                            lit += "<div class=AECafeteriaOrder onclick=\"" + OpenDialog(url, orderButton) + "\">" + orderButton + "</div>";
+                        }
+                    }
+                    lit += "</td>";
+                }
+                lit += "</tr></table>";
+                if (_AddNewItem) lit += "<a href='javascript:void(0);' onclick=\"" + OpenDialog(SPUtility.ConcatUrls(web.Url, layoutPath + "listform.aspx?PageType=8&ListId=" + list.ID), "Add new item") + "\">Add new item</a> ";
+                if (!string.IsNullOrEmpty(_FullMenu)) lit += "<a href='" + list.DefaultViewUrl + "'>" + _FullMenu + "</a>";
+                noErrors = true;
+            }
+            catch (Exception ex)
+            {
+                lit = ex.Message;
+            }
+        }
+
+        private string FillTemplate(string tem, SPListItem item)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(tem, "{([^{}]+)}", m =>
+            {
+                if (m.Groups[1].Value != "Attachments") return Convert.ToString(item[m.Groups[1].Value]);
+                string img = "";
+                foreach (string a in item.Attachments) img += "<img src='" + item.Attachments.UrlPrefix + a + "'>";
+                return img;
+            });
+        }
+
+        private string OpenDialog(string url, string title)
+        {
+            if (isSPFx) return "openModal('" + url + "','" + title + "')";
+            return "SP.UI.ModalDialog.showModalDialog({url:'" + url + "',title:'" + title + "',dialogReturnValueCallback:window.AECafeteriaRefreshCallback})";
         }
 
         protected override void RenderContents(HtmlTextWriter writer)
