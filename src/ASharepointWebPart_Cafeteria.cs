@@ -437,6 +437,7 @@ namespace AECafeteriaWebpart
                 SPListItemCollection items = list.Items;
                 if (!string.IsNullOrEmpty(_ViewName)) items = list.GetItems(list.Views[_ViewName]);
                 multipleFields = !_Template.Contains("{");
+                bool available = list.Fields.ContainsField(availableField);
                 string colspan = justToday ? " colspan=3" : "";
                 lit += "<tr>";
                 for (DateTime d = date1; d < date2; d = d.AddDays(1)) lit += "<td style='" + _WeekdayStyle + "'" + colspan + ">" + string.Format("{0:dddd}<br>{0:d}", d) + "</td>";
@@ -456,7 +457,7 @@ namespace AECafeteriaWebpart
                             }
                         }
                         else FillEntry(item.Title, FillTemplate(_Template, item));
-                        if (list.Fields.ContainsField(availableField) && item[availableField] != null && Convert.ToDouble(item[availableField]) <= 0) lit += "<span class=AECafeteriaSoldout>" + soldOut + "</span>";
+                        if (available && item[availableField] != null && Convert.ToDouble(item[availableField]) <= 0) lit += "<span class=AECafeteriaSoldout>" + soldOut + "</span>";
                         else if (!string.IsNullOrEmpty(orderButton))
                         {
                             string url = SPUtility.ConcatUrls(web.Url, layoutPath + "listform.aspx?PageType=6&ListId=" + list.ID + "&ID=" + item.ID);
