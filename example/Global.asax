@@ -14,7 +14,7 @@ void Application_Start(object sender, EventArgs e)
     item.Attachments.UrlPrefix = "/_layouts/15/images/AECafeteriaWebpart/";
     item.Attachments.Add("next.png");
     Add(list, "Goulash", monday.AddDays(2), "with dumplings", 7.9, 0, "Meat", "Goulash|540 kcal\nDumplings [180 kcal]", null);
-    Add(list, "Vegetable curry", monday.AddDays(2), "with rice", 7.2, 15, "Veggie", "Vegetable curry [420 kcal]", "Fruit salad|90 kcal");
+    Add(list, "Vegetable curry", monday.AddDays(2), "with rice", 7.2, 15, "Veggie", "Vegetable curry [420 kcal]\nRice (basmati] [130 kcal]", "Fruit salad|90 kcal");
     Add(list, "Weekend brunch", monday.AddDays(5), "eggs, bread, fruit", 12, 30, "Veggie", "Weekend brunch|700 kcal", null);
     Add(list, "Lasagne", monday.AddDays(7), "with salad", 8.2, 25, "Meat", "Lasagne|610 kcal", null);
     Add(list, "Soup of the day", DateTime.Today, "tomato", 4.5, 40, "Veggie", "Tomato soup|150 kcal", null);

@@ -406,7 +406,7 @@ namespace AECafeteriaWebpart
                         while (x > 0 && i < 15)
                         {
                             i++;
-                            int y = lines[j].IndexOf("]");
+                            int y = lines[j].IndexOf("]", x);
                             if (y > 0)
                             {
                                 tipText = lines[j].Substring(x + 1, y - x - 1);

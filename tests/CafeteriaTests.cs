@@ -97,6 +97,7 @@ public class CafeteriaTests : IClassFixture<ExampleHost>
         Assert.Contains(">MainCourse</td></tr></table><ul style='margin-top:2px;margin-left:-20px'><li><a style='color:#606060' href='javascript:void(0);' onmouseover=\"Tip('650 kcal, 32 g fat', TITLE, 'Nutrition Facts'", page);
         Assert.Contains("Potato salad <span style='color:#f60;cursor:pointer' onmouseover=\"Tip('210 kcal'", page);
         Assert.Equal(2, Regex.Matches(page, ">Dessert</td>").Count);
+        Assert.Contains("Rice (basmati] <span style='color:#f60;cursor:pointer' onmouseover=\"Tip('130 kcal'", page);
     }
 
     [Fact]
