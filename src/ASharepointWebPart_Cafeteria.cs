@@ -225,7 +225,7 @@ namespace AECafeteriaWebpart
         {
             if (!dtc.IsDateEmpty) {  
                 curDate = dtc.SelectedDate;
-                curDate = curDate.AddDays(1 - (int)curDate.DayOfWeek);
+                if (!justToday) curDate = curDate.AddDays(1 - (int)curDate.DayOfWeek);
                 this.ViewState["curDate"] = curDate.ToShortDateString();
                 dmp += dtc.SelectedDate.ToShortDateString();
             }
