@@ -58,7 +58,8 @@ namespace AECafeteriaWebpart
         private string availableField = "Menge";
         private string soldOut = "Sold Out!";
         private DateTime curDate;
-        private LiteralControl calendarBox;
+        private LiteralControl calendarBox, headerBox;
+        private string weekOf = "";
         private DateTime date1, date2;
         private bool noErrors = false;
         private DateTimeControl dtc;
@@ -352,9 +353,9 @@ namespace AECafeteriaWebpart
 
 	        string header = _Header;
 	        if (HttpContext.Current.Request.QueryString["header"] != null) header = HttpContext.Current.Request.QueryString["header"];
-	        if (!string.IsNullOrEmpty(header) && header == "date") header = "Week of " + string.Format("{0:D}", curDate);
+	        if (!string.IsNullOrEmpty(header) && header == "date") header = weekOf = "Week of " + string.Format("{0:D}", curDate);
 
-	        Controls.Add(new LiteralControl("</td><td class=AECafeteriaHeader style='" + headerStyle + ";text-align:center' colspan=" + decval + ">" + header + "</td><td style='padding-right:10px;text-align:right;" + headerStyle + "'>"));
+	        Controls.Add(headerBox = new LiteralControl("</td><td class=AECafeteriaHeader style='" + headerStyle + ";text-align:center' colspan=" + decval + ">" + header + "</td><td style='padding-right:10px;text-align:right;" + headerStyle + "'>"));
             ImageButton n = new ImageButton();
             n.ID = "AEcalnext"; n.ToolTip = "next..";
             n.ImageUrl = next;
@@ -427,6 +428,8 @@ namespace AECafeteriaWebpart
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            //the week may have moved since the header was built
+            if (weekOf != "") headerBox.Text = headerBox.Text.Replace(">" + weekOf + "<", ">Week of " + string.Format("{0:D}", curDate) + "<");
             try
             {
                 date1 = curDate;

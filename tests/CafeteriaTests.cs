@@ -70,9 +70,10 @@ public class CafeteriaTests : IClassFixture<ExampleHost>
     [Fact]
     public void NextAndPrevMoveAWeek()
     {
-        string page = host.Get("Default.aspx");
-        string next = host.Post("Default.aspx", page, "Cafeteria$AEcalnext.x", "4", "Cafeteria$AEcalnext.y", "4");
+        string page = host.Get("Default.aspx?header=date");
+        string next = host.Post("Default.aspx?header=date", page, "Cafeteria$AEcalnext.x", "4", "Cafeteria$AEcalnext.y", "4");
         Assert.Contains("Monday<br>" + Day(Monday.AddDays(7)), next);
+        Assert.Contains(">Week of " + Monday.AddDays(7).ToString("D", new CultureInfo("en-US")) + "<", next);
         Assert.Contains("Lasagne", next);
         string prev = host.Post("Default.aspx", next, "Cafeteria$AEcalprev.x", "4", "Cafeteria$AEcalprev.y", "4");
         Assert.Contains("Monday<br>" + Day(Monday), prev);
