@@ -274,7 +274,7 @@ namespace AECafeteriaWebpart
                     case "css": cssStyle = optValue; break;
                     case "trace": trace = optValue == "1"; break;
                 }
-                dmp += "<li>Option " + optName + "=" + optValue;
+                dmp += "<li>Option " + HttpUtility.HtmlEncode(optName + "=" + optValue);
             }
             //check If the script is called vom Sharepoint Tiles...
             isTile = HttpContext.Current.Request.QueryString["wp"] != null;
@@ -311,11 +311,11 @@ namespace AECafeteriaWebpart
                 tableWidth = 99;
             }
             string tableStyle = _TableStyle;
-            if (HttpContext.Current.Request.QueryString["webpartstyle"] != null) tableStyle = HttpContext.Current.Request.QueryString["webpartstyle"];
+            if (HttpContext.Current.Request.QueryString["webpartstyle"] != null) tableStyle = HttpUtility.HtmlAttributeEncode(HttpContext.Current.Request.QueryString["webpartstyle"]);
 
             Controls.Add(new LiteralControl("<table class=AECafeteriaTable width=" + tableWidth + "% border=0 cellspacing=0 cellpadding=0 style='margin-bottom:3px;" + tableStyle + "'>"));
             string headerStyle = _HeaderStyle;
-            if (HttpContext.Current.Request.QueryString["headerstyle"] != null) headerStyle = HttpContext.Current.Request.QueryString["headerstyle"];
+            if (HttpContext.Current.Request.QueryString["headerstyle"] != null) headerStyle = HttpUtility.HtmlAttributeEncode(HttpContext.Current.Request.QueryString["headerstyle"]);
 
             this.Controls.Add(new LiteralControl("<tr style='height:42px'><td style='" + headerStyle + "'>"));
 
@@ -352,7 +352,7 @@ namespace AECafeteriaWebpart
             if (justToday) decval = 1;
 
 	        string header = _Header;
-	        if (HttpContext.Current.Request.QueryString["header"] != null) header = HttpContext.Current.Request.QueryString["header"];
+	        if (HttpContext.Current.Request.QueryString["header"] != null) header = HttpUtility.HtmlEncode(HttpContext.Current.Request.QueryString["header"]);
 	        if (!string.IsNullOrEmpty(header) && header == "date") header = weekOf = "Week of " + string.Format("{0:D}", curDate);
 
 	        Controls.Add(headerBox = new LiteralControl("</td><td class=AECafeteriaHeader style='" + headerStyle + ";text-align:center' colspan=" + decval + ">" + header + "</td><td style='padding-right:10px;text-align:right;" + headerStyle + "'>"));
@@ -366,8 +366,8 @@ namespace AECafeteriaWebpart
             calendarBox = new LiteralControl();
             this.Controls.Add(calendarBox);
             string footer = _Footer;
-            if (HttpContext.Current.Request.QueryString["footer"] != null) footer = HttpContext.Current.Request.QueryString["footer"];
-            string footerStyle = "width:100%;text-align:center;padding:8px;" + HttpContext.Current.Request.QueryString["footerstyle"];
+            if (HttpContext.Current.Request.QueryString["footer"] != null) footer = HttpUtility.HtmlEncode(HttpContext.Current.Request.QueryString["footer"]);
+            string footerStyle = "width:100%;text-align:center;padding:8px;" + HttpUtility.HtmlAttributeEncode(HttpContext.Current.Request.QueryString["footerstyle"]);
             this.Controls.Add(new LiteralControl("<div style='" + footerStyle + "' class=AECafeteriaFooter>" + footer + "</div>"));
 }
 
@@ -376,8 +376,8 @@ namespace AECafeteriaWebpart
             if (trace) dmp += "<li>..filling";
 	        if (multipleFields)
 	        {
-		        lit = lit + "<table width='100%'><tr><td align=center class='AECafeteriaSectionheader' style='" + sectionStyle + "' width='100%'>" + tit + "</td></tr></table>";
-            lit = lit + "<ul style='" + menuStyle + "'>";
+		        lit = lit + "<table width='100%'><tr><td align=center class='AECafeteriaSectionheader' style='" + HttpUtility.HtmlAttributeEncode(sectionStyle) + "' width='100%'>" + tit + "</td></tr></table>";
+            lit = lit + "<ul style='" + HttpUtility.HtmlAttributeEncode(menuStyle) + "'>";
 	        }
 	        tex = tex.Replace(System.Environment.NewLine, "¦");
 	        string[] lines = tex.Split('¦');
@@ -398,7 +398,7 @@ namespace AECafeteriaWebpart
                             x = mcolor.IndexOf(";");
                             if (x > 0) mcolor = mcolor.Remove(x);
                         }
-                        lines[j] = "<a style='color:" + mcolor + "' href='javascript:void(0);' onmouseover=\"Tip('" + tipText + "', TITLE, '" + tipTitle + "', BGCOLOR, '" + tipBgColor + "', FONTCOLOR, '" + tipColor + "', FONTSIZE, '8pt', FONTFACE, 'verdana', BORDERCOLOR, '#C8BA92')\" onmouseout='UnTip()'>" + lines[j] + "</a>";
+                        lines[j] = "<a style='color:" + HttpUtility.HtmlAttributeEncode(mcolor) + "' href='javascript:void(0);' onmouseover=\"Tip('" + JsString(tipText) + "', TITLE, '" + JsString(tipTitle) + "', BGCOLOR, '" + JsString(tipBgColor) + "', FONTCOLOR, '" + JsString(tipColor) + "', FONTSIZE, '8pt', FONTFACE, 'verdana', BORDERCOLOR, '#C8BA92')\" onmouseout='UnTip()'>" + lines[j] + "</a>";
                     }
                     else
                     {
@@ -411,7 +411,7 @@ namespace AECafeteriaWebpart
                             if (y > 0)
                             {
                                 tipText = lines[j].Substring(x + 1, y - x - 1);
-                                lines[j] = lines[j].Replace("[" + tipText + "]", "<span style='color:#f60;cursor:pointer' onmouseover=\"Tip('" + tipText + "', TITLE, '" + tipTitle + "', BGCOLOR, '" + tipBgColor + "', FONTCOLOR, '" + tipColor + "', FONTSIZE, '8pt', FONTFACE, 'verdana', BORDERCOLOR, '#C8BA92')\" onmouseout='UnTip()'>&#9432;</span>");
+                                lines[j] = lines[j].Replace("[" + tipText + "]", "<span style='color:#f60;cursor:pointer' onmouseover=\"Tip('" + JsString(tipText) + "', TITLE, '" + JsString(tipTitle) + "', BGCOLOR, '" + JsString(tipBgColor) + "', FONTCOLOR, '" + JsString(tipColor) + "', FONTSIZE, '8pt', FONTFACE, 'verdana', BORDERCOLOR, '#C8BA92')\" onmouseout='UnTip()'>&#9432;</span>");
                             }
                             x = lines[j].IndexOf("[");
                         }
@@ -460,12 +460,12 @@ namespace AECafeteriaWebpart
                             }
                         }
                         else FillEntry(item.Title, FillTemplate(_Template, item));
-                        if (available && item[availableField] != null && Convert.ToDouble(item[availableField]) <= 0) lit += "<span class=AECafeteriaSoldout>" + soldOut + "</span>";
+                        if (available && item[availableField] != null && Convert.ToDouble(item[availableField]) <= 0) lit += "<span class=AECafeteriaSoldout>" + HttpUtility.HtmlEncode(soldOut) + "</span>";
                         else if (!string.IsNullOrEmpty(orderButton))
                         {
                             string url = SPUtility.ConcatUrls(web.Url, layoutPath + "listform.aspx?PageType=6&ListId=" + list.ID + "&ID=" + item.ID);
                             if (!string.IsNullOrEmpty(editFormTemplate)) url = FillTemplate(editFormTemplate, item);
-                            lit += "<div class=AECafeteriaOrder onclick=\"" + OpenDialog(url, orderButton) + "\">" + orderButton + "</div>";
+                            lit += "<div class=AECafeteriaOrder onclick=\"" + OpenDialog(url, orderButton) + "\">" + HttpUtility.HtmlEncode(orderButton) + "</div>";
                         }
                     }
                     lit += "</td>";
@@ -494,8 +494,14 @@ namespace AECafeteriaWebpart
 
         private string OpenDialog(string url, string title)
         {
-            if (isSPFx) return "openModal('" + url + "','" + title + "')";
-            return "SP.UI.ModalDialog.showModalDialog({url:'" + url + "',title:'" + title + "',dialogReturnValueCallback:window.AECafeteriaRefreshCallback})";
+            if (isSPFx) return "openModal('" + JsString(url) + "','" + JsString(title) + "')";
+            return "SP.UI.ModalDialog.showModalDialog({url:'" + JsString(url) + "',title:'" + JsString(title) + "',dialogReturnValueCallback:window.AECafeteriaRefreshCallback})";
+        }
+
+        //a value as the text of a JavaScript string inside an HTML attribute
+        private static string JsString(string s)
+        {
+            return HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(s));
         }
 
         protected override void RenderContents(HtmlTextWriter writer)
@@ -525,11 +531,11 @@ namespace AECafeteriaWebpart
 
             if (isSPFx)
             {
-                string ifr = HttpContext.Current.Request.QueryString["ifr"];
+                string ifr = HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.QueryString["ifr"]);
                 string calJS = "<script type=\"text/javascript\">\n";
                 calJS += "window.onload=function() {window.parent.document.getElementById('AEIF_" + ifr + "').height=document.getElementById('" + this.ClientID + "').scrollHeight};\n";
                 calJS += "function AECFRefreshCallbackModal(dialogResult, returnValue) {\n";
-                calJS += "  location.href = '" + HttpContext.Current.Request.Url.PathAndQuery + "';\n";
+                calJS += "  location.href = '" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.Url.PathAndQuery) + "';\n";
                 calJS += "};\n";
                 calJS += "function openModal(url,tit) {\n";
                 calJS += "  window.parent.document.getElementById('AEIF_" + ifr + "').height=750;\n";
@@ -552,7 +558,7 @@ namespace AECafeteriaWebpart
             }
             if (this.Page.Request.QueryString["IsDlg"] == "1") cssStyle = "#s4-ribbonrow {display:none} .AECafeteriaTable {min-width:730px} " + cssStyle;
             cssStyle = ".AECafeteriaFooter {background:#eee} .AECafeteriaOrder {float:right;cursor:pointer;color:#444;padding:3px 8px 3px 10px;text-align:right;font-size:12px;border:1px solid silver} .AECafeteriaOrder:hover {background:#ddd} .AEdatepicker {margin-top:-6px;padding:0 !important;width:80px;font-size:13px} .AECafeteriaSoldout {color:red} .AEbullets {padding-left:20px;margin-top:5px;margin-bottom:0} " + cssStyle;
-            if (!string.IsNullOrEmpty(cssStyle)) writer.Write("<style>" + cssStyle + "</style>");
+            if (!string.IsNullOrEmpty(cssStyle)) writer.Write("<style>" + cssStyle.Replace("<", "\\3c ") + "</style>");
             if (trace) writer.Write("<ul style='font:8pt Consolas;color:black;background-color:#ffffcc;padding-left:1.5em'>" + dmp + "</ul>");
         }
 

@@ -99,6 +99,10 @@ public class CafeteriaTests : IClassFixture<ExampleHost>
         Assert.Contains("Potato salad <span style='color:#f60;cursor:pointer' onmouseover=\"Tip('210 kcal'", page);
         Assert.Equal(2, Regex.Matches(page, ">Dessert</td>").Count);
         Assert.Contains("Rice (basmati] <span style='color:#f60;cursor:pointer' onmouseover=\"Tip('130 kcal'", page);
+        page = host.Get("Default.aspx?Template=MainCourse&options=tiptitle=Chef's tips|sectionstyle=font-family:'Segoe UI'|trace=1");
+        Assert.Contains("Tip('650 kcal, 32 g fat', TITLE, 'Chef\\u0027s tips'", page);
+        Assert.Contains("style='font-family:&#39;Segoe UI&#39;'", page);
+        Assert.Contains("<li>Option tiptitle=Chef&#39;s tips", page);
     }
 
     [Fact]
@@ -106,16 +110,17 @@ public class CafeteriaTests : IClassFixture<ExampleHost>
     {
         string[] days = Days(host.Get("Default.aspx?options=order=Order now"));
         Assert.Matches("<b>Goulash</b>.*?<span class=AECafeteriaSoldout>Sold Out!</span><b>Vegetable curry</b>", days[2]);
-        Assert.Matches("<div class=AECafeteriaOrder onclick=\"SP.UI.ModalDialog.showModalDialog\\(\\{url:'/_layouts/15/listform.aspx\\?PageType=6&ListId=[-0-9a-f]+&ID=1',title:'Order now',dialogReturnValueCallback:window.AECafeteriaRefreshCallback\\}\\)\">Order now</div>", days[0]);
+        Assert.Matches("<div class=AECafeteriaOrder onclick=\"SP.UI.ModalDialog.showModalDialog\\(\\{url:'/_layouts/15/listform.aspx\\?PageType=6&amp;ListId=[-0-9a-f]+&amp;ID=1',title:'Order now',dialogReturnValueCallback:window.AECafeteriaRefreshCallback\\}\\)\">Order now</div>", days[0]);
         Assert.Single(Regex.Matches(string.Join("", days), "Sold Out!"));
     }
 
     [Fact]
     public void OrderOptionsChooseFieldTextAndForm()
     {
-        string page = host.Get("Default.aspx?options=order=Order|soldout=Gone|editform=/order.aspx?item={ID}%26dish={Title}");
+        string page = host.Get("Default.aspx?options=order=Chef's order|soldout=Gone|editform=/order.aspx?item={ID}%26dish={Title}");
         Assert.Contains("<span class=AECafeteriaSoldout>Gone</span>", page);
-        Assert.Contains("url:'/order.aspx?item=1&dish=Wiener Schnitzel'", page);
+        Assert.Contains("url:'/order.aspx?item=1&amp;dish=Wiener Schnitzel',title:'Chef\\u0027s order'", page);
+        Assert.Contains(">Chef&#39;s order</div>", page);
         Assert.DoesNotContain("AECafeteriaSoldout>", host.Get("Default.aspx?options=available=Stock"));
     }
 
@@ -123,7 +128,7 @@ public class CafeteriaTests : IClassFixture<ExampleHost>
     public void AddNewAndFullMenuLinks()
     {
         string page = host.Get("Default.aspx?AddNewItem=true&FullMenu=Full menu");
-        Assert.Matches("</table><a href='javascript:void\\(0\\);' onclick=\"SP.UI.ModalDialog.showModalDialog\\(\\{url:'/_layouts/15/listform.aspx\\?PageType=8&ListId=[-0-9a-f]+',title:'Add new item'", page);
+        Assert.Matches("</table><a href='javascript:void\\(0\\);' onclick=\"SP.UI.ModalDialog.showModalDialog\\(\\{url:'/_layouts/15/listform.aspx\\?PageType=8&amp;ListId=[-0-9a-f]+',title:'Add new item'", page);
         Assert.Contains("<a href='/Lists/Cafeteria/AllItems.aspx'>Full menu</a>", page);
     }
 
@@ -150,16 +155,21 @@ public class CafeteriaTests : IClassFixture<ExampleHost>
     [Fact]
     public void Embeddings()
     {
-        string frame = host.Get("Default.aspx?ifr=7&options=order=Order");
+        string frame = host.Get("Default.aspx?ifr=7&options=order=Order&header=Chef's");
         Assert.Contains("getElementById('AEIF_7')", frame);
+        Assert.Contains("location.href = '/Default.aspx?ifr=7&options=order=Order&header=Chef\\u0027s';", frame);
         Assert.Contains("onclick=\"openModal('/_layouts/15/listform.aspx?PageType=6", frame);
         Assert.Contains("Evaluation Version", host.Get("Default.aspx?wp=1"));
         Assert.Contains("#s4-ribbonrow {display:none}", host.Get("Default.aspx?IsDlg=1"));
     }
 
     [Fact]
-    public void HeaderStyleQueryStylesTheWholeBar()
+    public void QueryStylesAndTextsShowAsGiven()
     {
-        Assert.Equal(3, Regex.Matches(host.Get("Default.aspx?headerstyle=background:red"), "style='[^']*background:red").Count);
+        string page = host.Get("Default.aspx?headerstyle=background:red;font-family:'Segoe UI'&webpartstyle=font-family:'Segoe UI'&footerstyle=font-family:'Segoe UI'&header=Fish %26 Chips&footer=Fish %26 Chips");
+        Assert.Equal(5, Regex.Matches(page, "style='[^']*font-family:&#39;Segoe UI&#39;").Count);
+        Assert.Equal(3, Regex.Matches(page, "style='[^']*background:red").Count);
+        Assert.Contains(">Fish &amp; Chips</td>", page);
+        Assert.Contains(">Fish &amp; Chips</div>", page);
     }
 }
