@@ -197,14 +197,12 @@ namespace AECafeteriaWebpart
             MyEditor s = new MyEditor();
             s.ID = this.ID + "_editorPart";
             editorArray.Add(s);
-            EditorPartCollection coll = new EditorPartCollection(editorArray);
-            return coll;
+            return new EditorPartCollection(editorArray);
         }
 
         //AECafeteria methods
         private void prevButton_Click(object sender, ImageClickEventArgs e)
         {
-            ImageButton x = (ImageButton)sender;
             if (justToday) curDate = curDate.AddDays(-1);
             else curDate = curDate.AddDays(-7);
             dmp += "<br>prevButton=" + curDate;
@@ -214,7 +212,6 @@ namespace AECafeteriaWebpart
 
         private void nextButton_Click(object sender, ImageClickEventArgs e)
         {
-            ImageButton x = (ImageButton)sender;
             if (justToday) curDate = curDate.AddDays(1);
             else curDate = curDate.AddDays(7);
             dmp += "<br>nextButton=" + curDate;
