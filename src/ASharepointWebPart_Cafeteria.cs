@@ -328,13 +328,13 @@ namespace AECafeteriaWebpart
                 next = "/_layouts/images/AECafeteriaWebpart/next.png";
             }
 
-            ImageButton i = new ImageButton();
-            i.ID = "AEcalprev";
-            i.ToolTip = "previous..";
-            i.Style.Add("float", "left"); i.Style.Add("margin-left", "10px");
-            i.ImageUrl = prev;
-            i.Click += new ImageClickEventHandler(this.prevButton_Click);
-            this.Controls.Add(i);
+            ImageButton prevButton = new ImageButton();
+            prevButton.ID = "AEcalprev";
+            prevButton.ToolTip = "previous..";
+            prevButton.Style.Add("float", "left"); prevButton.Style.Add("margin-left", "10px");
+            prevButton.ImageUrl = prev;
+            prevButton.Click += new ImageClickEventHandler(this.prevButton_Click);
+            this.Controls.Add(prevButton);
 
             if (_ShowDatePicker)
             {
@@ -353,11 +353,11 @@ namespace AECafeteriaWebpart
 	        if (!string.IsNullOrEmpty(header) && header == "date") header = weekOf = "Week of " + string.Format("{0:D}", curDate);
 
 	        Controls.Add(headerBox = new LiteralControl("</td><td class=AECafeteriaHeader style='" + headerStyle + ";text-align:center' colspan=" + decval + ">" + header + "</td><td style='padding-right:10px;text-align:right;" + headerStyle + "'>"));
-            ImageButton n = new ImageButton();
-            n.ID = "AEcalnext"; n.ToolTip = "next..";
-            n.ImageUrl = next;
-            n.Click += new ImageClickEventHandler(this.nextButton_Click);
-            this.Controls.Add(n);
+            ImageButton nextButton = new ImageButton();
+            nextButton.ID = "AEcalnext"; nextButton.ToolTip = "next..";
+            nextButton.ImageUrl = next;
+            nextButton.Click += new ImageClickEventHandler(this.nextButton_Click);
+            this.Controls.Add(nextButton);
             this.Controls.Add(new LiteralControl("</td></tr>"));
 
             calendarBox = new LiteralControl();
