@@ -345,14 +345,14 @@ namespace AECafeteriaWebpart
                 this.Controls.Add(dtc);
             }
 
-            int decval = daysPerWeek - 2;
-            if (justToday) decval = 1;
+            int headerColspan = daysPerWeek - 2;
+            if (justToday) headerColspan = 1;
 
 	        string header = _Header;
 	        if (HttpContext.Current.Request.QueryString["header"] != null) header = HttpUtility.HtmlEncode(HttpContext.Current.Request.QueryString["header"]);
 	        if (!string.IsNullOrEmpty(header) && header == "date") header = weekOf = "Week of " + string.Format("{0:D}", curDate);
 
-	        Controls.Add(headerBox = new LiteralControl("</td><td class=AECafeteriaHeader style='" + headerStyle + ";text-align:center' colspan=" + decval + ">" + header + "</td><td style='padding-right:10px;text-align:right;" + headerStyle + "'>"));
+	        Controls.Add(headerBox = new LiteralControl("</td><td class=AECafeteriaHeader style='" + headerStyle + ";text-align:center' colspan=" + headerColspan + ">" + header + "</td><td style='padding-right:10px;text-align:right;" + headerStyle + "'>"));
             ImageButton nextButton = new ImageButton();
             nextButton.ID = "AEcalnext"; nextButton.ToolTip = "next..";
             nextButton.ImageUrl = next;
